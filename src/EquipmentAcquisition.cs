@@ -264,8 +264,8 @@ namespace LCT.DataManager.EquipmentManager
                 var validStateListMore = new List<bool>();
                 for (int i = 0; i < groupCount; i++)
                 {
-                    linkStateListMore.AddRange(this.PraseOneGroupLinkState(validDataExtend[i]));
-                    validStateListMore.AddRange(this.PraseOneGroupValidState(linkDataExtend[i]));
+                    linkStateListMore.AddRange(this.PraseOneGroupLinkState(linkDataExtend[i]));
+                    validStateListMore.AddRange(this.PraseOneGroupValidState(validDataExtend[i]));
                 }
 
                 linkStateList.AddRange(linkStateListMore.Take(portCountSUB));

@@ -168,4 +168,22 @@ public class EquipmentTests
         Assert.False(known.GetSlavePortValid("COM1", 1, 4));
         Assert.False(known.GetSlavePortIsNotValid("COM1", 2, 1));
     }
+
+    [Fact]
+    public void CardOfMoreThan16Ports_ReadsFurtherPortsFromExtendedBlock()
+    {
+        var all = Block(0x5A, new byte[] { 0x0F, 0x0F, 0x0F, 0x0F }, new byte[] { 0xAA, 0xAA, 0xAA, 0xAA });
+        var server = Server(0x0014, all, all);
+        var extend = new byte[576];
+        extend[0] = 0x22;   // ports 16, 18 valid
+        extend[512] = 0x03; // ports 16, 17 linked
+        server.SetSenderData("COM1", 0, ExtendAddress, extend);
+
+        // Card 1 has no extended block and is left out.
+        var ports = Assert.Single(Snapshot(server)).PortStatusList;
+        Assert.Equal(20, ports.Count);
+        Assert.All(ports.Take(16), p => Assert.True(p.PortLink && p.PortValid));
+        Assert.Equal(new[] { true, true, false, false }, ports.Skip(16).Select(p => p.PortLink));
+        Assert.Equal(new[] { true, false, true, false }, ports.Skip(16).Select(p => p.PortValid));
+    }
 }
