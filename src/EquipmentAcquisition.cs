@@ -29,14 +29,14 @@ namespace LCT.DataManager.EquipmentManager
         /// Byte offsets into the 512-byte block at 0x02000000, one per 4-port group. The link bytes
         /// and valid bytes are kept at separate offsets.
         /// </summary>
-        private readonly int _fristGroupLinkIndex = 31;
+        private readonly int _firstGroupLinkIndex = 31;
         private readonly int _secondGroupLinkIndex = 159;
         private readonly int _thirdGroupLinkIndex = 294;
         private readonly int _fourthGroupLinkIndex = 295;
         /// <summary>
         /// Valid bytes pack 2 bits per port, while link bytes use 1 bit per port in the low nibble.
         /// </summary>
-        private readonly int _fristGroupValidIndex = 30;
+        private readonly int _firstGroupValidIndex = 30;
         private readonly int _secondGroupValidIndex = 158;
         private readonly int _thirdGroupValidIndex = 288;
         private readonly int _fourthGroupValidIndex = 289;
@@ -123,7 +123,7 @@ namespace LCT.DataManager.EquipmentManager
                     EquipmentPortStatus equipmentPortStatus = new EquipmentPortStatus();
                     equipmentPortStatus.SelectedPortName = position.SelectedPortName;
                     equipmentPortStatus.SenderIndex = position.SenderIndex;
-                    equipmentPortStatus.StandbyState = this.GetMasterOrHave(data);
+                    equipmentPortStatus.StandbyState = this.GetMasterOrSlave(data);
                     equipmentPortStatus.PortStatusList = this.GetPortStatusList(data, isGreaterThan16, dataExtend, portCount, coaxialType, i);
 
                     equipmentPortStatusList.Add(equipmentPortStatus);
@@ -193,7 +193,7 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="data"></param>
         /// <returns></returns>
-        private MasterOrSlave GetMasterOrHave(byte[] data)
+        private MasterOrSlave GetMasterOrSlave(byte[] data)
         {
             // Any value other than the two recognised markers yields Other, and GetValidPort
             // treats Other the same way as Master.
@@ -221,8 +221,8 @@ namespace LCT.DataManager.EquipmentManager
             var linkStateList = new List<bool>();
             var validStateList = new List<bool>();
 
-            var linkStateListMini = this.PraceSenderLinkState(data);
-            var validStateListMini = this.PraceSenderValidState(data);
+            var linkStateListMini = this.ParseSenderLinkState(data);
+            var validStateListMini = this.ParseSenderValidState(data);
 
             // Coaxial cards report every port as linked and valid, no matter what the status bytes
             // say.
@@ -264,8 +264,8 @@ namespace LCT.DataManager.EquipmentManager
                 var validStateListMore = new List<bool>();
                 for (int i = 0; i < groupCount; i++)
                 {
-                    linkStateListMore.AddRange(this.PraseOneGroupLinkState(linkDataExtend[i]));
-                    validStateListMore.AddRange(this.PraseOneGroupValidState(validDataExtend[i]));
+                    linkStateListMore.AddRange(this.ParseOneGroupLinkState(linkDataExtend[i]));
+                    validStateListMore.AddRange(this.ParseOneGroupValidState(validDataExtend[i]));
                 }
 
                 linkStateList.AddRange(linkStateListMore.Take(portCountSUB));
@@ -291,19 +291,19 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="redata"></param>
         /// <returns></returns>
-        private List<bool> PraceSenderLinkState(byte[] redata)
+        private List<bool> ParseSenderLinkState(byte[] redata)
         {
             var result = new List<bool>();
 
-            var firstGroup = redata[_fristGroupLinkIndex];
+            var firstGroup = redata[_firstGroupLinkIndex];
             var secondGroup = redata[_secondGroupLinkIndex];
             var thirdGroup = redata[_thirdGroupLinkIndex];
             var fourthGroup = redata[_fourthGroupLinkIndex];
 
-            result.AddRange(this.PraseOneGroupLinkState(firstGroup));
-            result.AddRange(this.PraseOneGroupLinkState(secondGroup));
-            result.AddRange(this.PraseOneGroupLinkState(thirdGroup));
-            result.AddRange(this.PraseOneGroupLinkState(fourthGroup));
+            result.AddRange(this.ParseOneGroupLinkState(firstGroup));
+            result.AddRange(this.ParseOneGroupLinkState(secondGroup));
+            result.AddRange(this.ParseOneGroupLinkState(thirdGroup));
+            result.AddRange(this.ParseOneGroupLinkState(fourthGroup));
 
             return result;
         }
@@ -313,19 +313,19 @@ namespace LCT.DataManager.EquipmentManager
         /// </summary>
         /// <param name="redata"></param>
         /// <returns></returns>
-        private List<bool> PraceSenderValidState(byte[] redata)
+        private List<bool> ParseSenderValidState(byte[] redata)
         {
             var result = new List<bool>();
 
-            var firstGroup = redata[_fristGroupValidIndex];
+            var firstGroup = redata[_firstGroupValidIndex];
             var secondGroup = redata[_secondGroupValidIndex];
             var thirdGroup = redata[_thirdGroupValidIndex];
             var fourthGroup = redata[_fourthGroupValidIndex];
 
-            result.AddRange(this.PraseOneGroupValidState(firstGroup));
-            result.AddRange(this.PraseOneGroupValidState(secondGroup));
-            result.AddRange(this.PraseOneGroupValidState(thirdGroup));
-            result.AddRange(this.PraseOneGroupValidState(fourthGroup));
+            result.AddRange(this.ParseOneGroupValidState(firstGroup));
+            result.AddRange(this.ParseOneGroupValidState(secondGroup));
+            result.AddRange(this.ParseOneGroupValidState(thirdGroup));
+            result.AddRange(this.ParseOneGroupValidState(fourthGroup));
 
             return result;
         }
@@ -334,7 +334,7 @@ namespace LCT.DataManager.EquipmentManager
         /// Only the low nibble counts, with bit i giving port i. Example: 0x05 gives linked, not
         /// linked, linked, not linked.
         /// </summary>
-        private List<bool> PraseOneGroupLinkState(byte onelink)
+        private List<bool> ParseOneGroupLinkState(byte onelink)
         {
             var result = new List<bool>();
             var onelinkFinal = onelink & 0x0F;
@@ -356,7 +356,7 @@ namespace LCT.DataManager.EquipmentManager
         /// Each port takes 2 bits starting from the low end, and only the value 2 (binary 10)
         /// counts as valid. Example: 0x8A gives valid, valid, not valid, valid.
         /// </summary>
-        private List<bool> PraseOneGroupValidState(byte oneValid)
+        private List<bool> ParseOneGroupValidState(byte oneValid)
         {
             var result = new List<bool>();
             for (int i = 0; i < 4; i++)
