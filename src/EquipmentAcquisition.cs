@@ -198,11 +198,11 @@ namespace LCT.DataManager.EquipmentManager
             // Any value other than the two recognised markers yields Other, and GetValidPort
             // treats Other the same way as Master.
             MasterOrSlave result = MasterOrSlave.Other;
-            if (data[157] == Convert.ToByte(90))
+            if (data[157] == 90)
             {
                 result = MasterOrSlave.Master;
             }
-            else if (data[157] == Convert.ToByte(165))
+            else if (data[157] == 165)
             {
                 result = MasterOrSlave.Slave;
             }
@@ -228,16 +228,11 @@ namespace LCT.DataManager.EquipmentManager
             // say.
             if (coaxialType == CoaxialType.CoaxialCable)
             {
-                var moduleLinkStateList = new List<bool>();
-                var moduleValidStateList = new List<bool>();
-
                 for (int i = 0; i < portCount; i++)
                 {
-                    moduleLinkStateList.Add(true);
-                    moduleValidStateList.Add(true);
+                    linkStateList.Add(true);
+                    validStateList.Add(true);
                 }
-                linkStateList.AddRange(moduleLinkStateList);
-                validStateList.AddRange(moduleValidStateList);
             }
             else
             {
