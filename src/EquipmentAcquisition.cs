@@ -6,7 +6,7 @@ using Nova.LCT.GigabitSystem.HWConfigAccessor;
 using LCT.DataManager.EquipmentManager.Mode;
 using LCT.Utils.Models;
 using Nova.LCT.GigabitSystem.Common;
-using MSCU = LCT.DataManager.TGDataManager.MarsDataSend;
+using LCT.DataManager.TGDataManager;
 using Nova.LCT.GigabitSystem.Log;
 
 namespace LCT.DataManager.EquipmentManager
@@ -139,7 +139,7 @@ namespace LCT.DataManager.EquipmentManager
         {
             // Reads 512 bytes from 0x02000000. Any other length counts as a failure, so the fixed
             // offsets used later always fall inside the buffer.
-            data = MSCU.ReceiveCommandBySender(
+            data = MarsDataSend.ReceiveCommandBySender(
                 _serverProxy,
                 position,
                 0x02000000u,
@@ -168,7 +168,7 @@ namespace LCT.DataManager.EquipmentManager
         {
             // Reads 576 bytes from 0x02010000. The code reads valid bytes from offset 0 and link
             // bytes from offset 512 of this buffer.
-            data = MSCU.ReceiveCommandBySender(
+            data = MarsDataSend.ReceiveCommandBySender(
                 _serverProxy,
                 position,
                 0x02010000u,
